@@ -35,8 +35,8 @@ public class LibAES256
                     using (CryptoStream cs = new CryptoStream(ms, transform, CryptoStreamMode.Write))
                     {
                         cs.Write(plainData, 0, plainData.Length);
-                        cipherData = ms.ToArray();
                     }
+                    cipherData = ms.ToArray();
                 }
             }
             return cipherData;
@@ -114,8 +114,7 @@ public class LibAES256
 
     public void Write(string path, byte[] data)
     {
-        string data2 = ByteToString(EncryptBytes(data));
-        File.WriteAllText(path, data2);
+        File.WriteAllBytes(path, EncryptBytes(data));
     }
 
     public string Read(string path)
