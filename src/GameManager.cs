@@ -46,9 +46,16 @@ public class GameManager : MonoBehaviour
     void Start()
     {
     }
+
+    void Update()
+    {
+        serialInputPage.SetActive(updaterState == UpdaterState.SERIALINPUT);
+        installDeletePage.SetActive(updaterState == UpdaterState.DELETEINSTALL);
+        endPage.SetActive(updaterState == UpdaterState.END);
+    }
     public void InstallStartButton()
     {
-
+        updaterState = UpdaterState.END;
     }
     public void Quit()
     {

@@ -19,6 +19,7 @@ public class SerialInputPage : MonoBehaviour
     private void OnEnable()
     {
         inputField.Select();
+        inputField.onEndEdit.AddListener(HandleEnterKey);
     }
 
     void HandleEnterKey(string text)
@@ -59,6 +60,13 @@ public class SerialInputPage : MonoBehaviour
     public void NextBtnClik()
     {
         string temp = serialNumberText.text;
+        if (temp == "")
+            return;
+        if (!Directory.Exists(PathManager.instance.atsFolderPath))
+        {
+            Directory.CreateDirectory(PathManager.instance.atsFolderPath);
+        }
+        new LibAES256().Write(PathManager.instance.serialTextPath, temp);
         StartCoroutine(LoadingAni(loadingAni));
         StartCoroutine(SerialCheck());
     }
