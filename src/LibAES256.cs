@@ -58,7 +58,7 @@ public class LibAES256
             if (IV == null || IV.Length == 0)
                 throw new ArgumentNullException("IV");
 
-            byte[] plainData = new byte[cipherData.Length * 2];
+            byte[] plainData = new byte[cipherData.Length];
 
             using (RijndaelManaged rijndael = new RijndaelManaged())
             {
@@ -83,6 +83,7 @@ public class LibAES256
                     }
                     catch
                     {
+                        return null;
                     }
                 }
             }

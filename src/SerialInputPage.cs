@@ -33,11 +33,15 @@ public class SerialInputPage : MonoBehaviour
     public void OnInputValueChange(InputField inputField)
     {
         string upperText = inputField.text.ToUpper();
-        inputField.text = upperText;
+        inputField.SetTextWithoutNotify(upperText);
 
         if (upperText.Contains("K") || upperText.Contains("k"))
         {
             serialLimit = 15;
+        }
+        else
+        {
+            serialLimit = 14;
         }
 
         if (inputField.text.Length == serialLimit)

@@ -317,6 +317,12 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetTextWithoutNotify(string input)
+        {
+            value = input;
+            textComponent.text = input;
+        }
+
         // The start types every key into this one field, so there is no focus to move.
         public void Select() { }
     }
