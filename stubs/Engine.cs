@@ -311,8 +311,7 @@ namespace UnityEngine.UI
             set
             {
                 if (this.value == value) return;
-                this.value = value;
-                textComponent.text = value;
+                SetTextWithoutNotify(value);
                 onValueChanged.Invoke(value);
             }
         }
