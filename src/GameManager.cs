@@ -21,9 +21,9 @@ public class GameManager : MonoBehaviour
     [SerializeField] GameObject loadingAni;
 
 
-    bool stopRoof = false;
+    bool stopLoop = false;
     Coroutine scanUsb;
-    Coroutine timeRoop;
+    Coroutine timeLoop;
     private void Awake()
     {
         if (instance == null)
@@ -69,7 +69,7 @@ public class GameManager : MonoBehaviour
         {
             gameObject.SetActive(true);
         }
-        while (!stopRoof)
+        while (!stopLoop)
         {
             yield return null;
             gameObject.transform.Rotate(0, 0, -120 * Time.deltaTime);

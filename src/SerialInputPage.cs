@@ -15,7 +15,7 @@ public class SerialInputPage : MonoBehaviour
 
 
     int serialLimit = 14;
-    bool stopRoof = false;
+    bool stopLoop = false;
     private void OnEnable()
     {
         inputField.Select();
@@ -80,7 +80,7 @@ public class SerialInputPage : MonoBehaviour
         {
             gameObject.SetActive(true);
         }
-        while (!stopRoof)
+        while (!stopLoop)
         {
             yield return null;
             gameObject.transform.Rotate(0, 0, -120 * Time.deltaTime);
@@ -109,7 +109,7 @@ public class SerialInputPage : MonoBehaviour
         }
 
         yield return new WaitForSeconds(1.5f);
-        stopRoof = true;
+        stopLoop = true;
         serialInputPage.SetActive(false);
         // Change GameManagerState
         GameManager.instance.updaterState = GameManager.UpdaterState.DELETEINSTALL;

@@ -12,7 +12,7 @@ public class StartPage : MonoBehaviour
     [SerializeField] Text notConnectText;
     [SerializeField] GameObject loadingAni;
     [SerializeField] GameObject exitButton;
-    bool stopRoof = false;
+    bool stopLoop = false;
     void Start()
     {
         // Serial Input Page 에서도 GetVer 할 수 있게 StartPage Object 에서 Coroutine 실행
@@ -41,7 +41,7 @@ public class StartPage : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
         }
 
-        stopRoof = true;
+        stopLoop = true;
         StopCoroutine(LoadingAni(loadingAni));
         if (SerialManager.Instance.serialVer == "" && SerialManager.Instance.serialKey == "" && !SerialManager.Instance.errorKey)
         {
@@ -80,7 +80,7 @@ public class StartPage : MonoBehaviour
         {
             gameObject.SetActive(true);
         }
-        while (!stopRoof)
+        while (!stopLoop)
         {
             yield return null;
             gameObject.transform.Rotate(0, 0, -120 * Time.deltaTime);
