@@ -11,7 +11,7 @@ public class EndPage : MonoBehaviour
     string test = "The update has been completed.\r\nAfter 5 seconds, the update screen will appear and the update will proceed.\r\n\r\n업데이트가 완료되었습니다.\r\n5초 뒤 업데이트 화면이 나오고\r\n업데이트 진행됩니다.";
     string test2 = "The update has been completed.\r\nAfter 5 seconds, SMT will reboot and start updating.\r\n\r\n업데이트가 완료되었습니다.\r\n5초 뒤 SMT가 재부팅 후 업데이트를 시작합니다.";
 
-    float maxiumTime = 5;
+    float maximumTime = 5;
 
     private void OnEnable()
     {
@@ -24,8 +24,8 @@ public class EndPage : MonoBehaviour
         {
             yield return new WaitForSeconds(1);
             time += 1;
-            maxiumTime -= 1;
-            countdownText.text = maxiumTime.ToString();
+            maximumTime -= 1;
+            countdownText.text = maximumTime.ToString();
         } while (time < 5);
         NativeInternaluart.Instance.Disconnect();
         NativeInternaluart.Instance.StopSerialCheck(true);
