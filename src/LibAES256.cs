@@ -152,14 +152,12 @@ public class LibAES256
 
     static string ByteToString(byte[] strByte)
     {
-        string str = System.Text.Encoding.UTF8.GetString(strByte);
-        return str;
+        return System.Text.Encoding.UTF8.GetString(strByte);
     }
 
     static byte[] StringToByte(string str)
     {
-        byte[] StrByte = System.Text.Encoding.UTF8.GetBytes(str);
-        return StrByte;
+        return System.Text.Encoding.UTF8.GetBytes(str);
     }
 
     

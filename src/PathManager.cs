@@ -76,7 +76,7 @@ public class PathManager : MonoBehaviour
 
     private string LoadResourceTextfile(string path)
     {
-        return LibAES256.ReadText((Resources.Load(string.Format("{0}", path.Replace(".json", ""))) as TextAsset).bytes);
+        return LibAES256.ReadText(Resources.Load<TextAsset>(path.Replace(".json", "")).bytes);
     }
 
 }

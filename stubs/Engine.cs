@@ -207,13 +207,11 @@ namespace UnityEngine
     // Finds <path>.bytes under the output's Resources folder.
     public static class Resources
     {
-        public static object Load(string path)
+        public static T Load<T>(string path) where T : class
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".bytes");
-            return File.Exists(file) ? new TextAsset(File.ReadAllBytes(file)) : null;
+            return File.Exists(file) ? new TextAsset(File.ReadAllBytes(file)) as T : null;
         }
-
-        public static T Load<T>(string path) where T : class => Load(path) as T;
     }
 
     public static class Debug
